@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public enum TurnPhase {
+	start,
+	summon,
+	attack,
+	end,
+
+}
+
+public enum GamePhase {
+	preparation,
+	playing,
+	result
+}

@@ -1,0 +1,11 @@
+namespace Shapes2D
+{
+    /// <summary>
+    /// Gradient axis.
+    /// </summary>
+    public enum GradientAxis
+    {
+        Horizontal,
+        Vertical
+    }
+}

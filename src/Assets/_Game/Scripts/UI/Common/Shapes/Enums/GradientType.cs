@@ -1,0 +1,10 @@
+namespace Shapes2D
+{
+    public enum GradientType
+    {
+        Linear,
+        Cylindrical,
+        Radial
+    }
+
+}

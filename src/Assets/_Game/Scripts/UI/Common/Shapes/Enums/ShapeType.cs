@@ -1,0 +1,11 @@
+namespace Shapes2D
+{
+    public enum ShapeType
+    {
+        Ellipse,
+        Polygon,
+        Rectangle,
+        Triangle,
+        Path
+    }
+}
