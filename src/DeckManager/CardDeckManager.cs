@@ -26,7 +26,7 @@ public class CardDeckManager : MonoBehaviour
         StreamWriter    swLocal =   new StreamWriter( Application.dataPath + "/Resources/DeckData.csv", false, Encoding.GetEncoding( "UTF-8" ));
         swLocal.WriteLine( "deckID" );  // 先頭行にフィールドを作る。
 
-        for (int i = 0; i < vs.Count; i++)
+        for (int i = 1; i < vs.Count; i++)
         {
             string  sLine   =   string.Empty;
 

@@ -39,7 +39,7 @@ public class DeckRegistration : MonoBehaviour
 
     private void Awake()
     {
-        _dataPath   =   Application.dataPath + "\\Resources\\DeckData.json";
+        _dataPath   =   Application.dataPath + "/Resources/DeckData_Custom.json";
         DebugLog( string.Format( "_dataPath = {0}", _dataPath ));
     }
 

@@ -26,28 +26,28 @@ public class PrepareManager : MonoBehaviour
         groupWindow.DOFade( 0f, 0 );
         tmproWindow =   GameObject.Find("Content_DeckWindow").GetComponent<TextMeshProUGUI>();
         objWindow.SetActive( false );
-        deckPass.myDeck     =   Application.dataPath + "/Resources\\DeckData_Custom.json";
-        deckPass.enDeck     =   Application.dataPath + "/Resources\\DeckData_Custom.json";
+        deckPass.myDeck     =   Application.dataPath + "/Resources/DeckData_Custom.json";
+        deckPass.enDeck     =   Application.dataPath + "/Resources/DeckData_Custom.json";
     }
 
     //--<連動（イベントトリガー）>--
     public  void    OnMyValueChanged( int value )
     {
-        deckPass.myDeck     =   Application.dataPath + (( value == 0 ) ? "/Resources\\DeckData_Custom.json"
-                            :   ( value == 1 ) ? "/Resources\\DeckData_Shogi.json"
-                            :   ( value == 2 ) ? "/Resources\\DeckData_Chess.json"
-                            :   ( value == 3 ) ? "/Resources\\DeckData_White.json"
-                            :   ( value == 4 ) ? "/Resources\\DeckData_Black.json"
+        deckPass.myDeck     =   Application.dataPath + (( value == 0 ) ? "/Resources/DeckData_Custom.json"
+                            :   ( value == 1 ) ? "/Resources/DeckData_Shogi.json"
+                            :   ( value == 2 ) ? "/Resources/DeckData_Chess.json"
+                            :   ( value == 3 ) ? "/Resources/DeckData_White.json"
+                            :   ( value == 4 ) ? "/Resources/DeckData_Black.json"
                             :   "")
                             ;
     }
     public  void    OnEnValueChanged( int value )
     {
-        deckPass.enDeck     =   Application.dataPath + (( value == 0 ) ? "/Resources\\DeckData_Custom.json"
-                            :   ( value == 1 ) ? "/Resources\\DeckData_Shogi.json"
-                            :   ( value == 2 ) ? "/Resources\\DeckData_Chess.json"
-                            :   ( value == 3 ) ? "/Resources\\DeckData_White.json"
-                            :   ( value == 4 ) ? "/Resources\\DeckData_Black.json"
+        deckPass.enDeck     =   Application.dataPath + (( value == 0 ) ? "/Resources/DeckData_Custom.json"
+                            :   ( value == 1 ) ? "/Resources/DeckData_Shogi.json"
+                            :   ( value == 2 ) ? "/Resources/DeckData_Chess.json"
+                            :   ( value == 3 ) ? "/Resources/DeckData_White.json"
+                            :   ( value == 4 ) ? "/Resources/DeckData_Black.json"
                             :   "")
                             ;
     }

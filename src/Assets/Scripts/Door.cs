@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using DeckRegistration;
+using static DeckRegistration;
 
 public class Door : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler
 {
@@ -192,7 +192,7 @@ public class Door : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler
         switch (phase)
         {
             // ターン開始 
-            case TurnPhase.startPhase:
+            case TurnPhase.start:
                 {
                     // 自分のターンの時
                     if (isMyDoor != PhaseManager.isMyTurn)

@@ -261,7 +261,7 @@ public class BattleManager : MonoBehaviour
     /// <param name="cellPos"></param>
     public void OnCellClicked(Vector2Int cellPos)
     {
-        if (PhaseManager.GetGamePhase() is GamePhase.setting)
+        if (PhaseManager.GetGamePhase() is GamePhase.preparation)
         {
             if (isFountainSetting)
             {

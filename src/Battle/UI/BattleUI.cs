@@ -144,19 +144,19 @@ public class BattleUI : MonoBehaviour
     {
         BattleObserver.OnGameStart.Subscribe(unit => { }, () => { OnGameStart(); });
         BattleObserver.OnPhaseChanged.Where(p=> PhaseManager.GetGamePhase()==GamePhase.playing).Subscribe(phase => { OnPhaseChanged(phase); });
-        BattleObserver.OnGameOver.Subscribe(t => { OnGameOver(t.isMine, t.destroyedObj); });
+        BattleObserver.OnGameOver.Subscribe(t => { OnGameOver(t.isHuman, t.obj); });
 
         BattleObserver.OnCardClicked.Subscribe(handCard => { OnCardClicked(handCard); });
         BattleObserver.OnPieceClicked.Subscribe(piece => { OnPieceClicked(piece); });
         BattleObserver.OnCellClicked.Subscribe(pos => { OnCellClicked(); });
         BattleObserver.OnFounClicked.Subscribe(foun => { OnFounClicked(foun); });
-        BattleObserver.OnDoorClicked.Subscribe(t => { OnDoorClicked(t.isMyDoor, t.remain); });
+        BattleObserver.OnDoorClicked.Subscribe(t => { OnDoorClicked(t.isHuman, t.result); });
 
         BattleObserver.OnSummonSuccess.Subscribe(piece => { OnSummonSuccess(piece); });
 
         BattleObserver.OnAttack.Subscribe(piece => { OnAttack(piece); });
         BattleObserver.OnAttacked.Subscribe(_ => { OnAttacked(); });
-        BattleObserver.OnDamage.Subscribe(t => { OnDamage(GameObject.Find("GameManagers").GetComponent<StageManager>().GetObjectInCellStr(t.cellPos), t.amount); });
+        BattleObserver.OnDamage.Subscribe(t => { OnDamage(GameObject.Find("GameManagers").GetComponent<StageManager>().GetObjectInCellStr(t.pos), t.amount); });
         BattleObserver.OnBroken.Subscribe(piece => { OnBroken(piece); });
 
         BattleObserver.OnEffectSelect.Subscribe(_ => { OnEffectSelect(); });
