@@ -113,7 +113,7 @@ public static class Commands
     public static string Show()
     {
         var sb = new StringBuilder();
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text != ""))
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text != "" && Visible(t.transform)))
             sb.AppendLine($"{t.name}: {t.text.Replace("\n", " / ")}");
         var stageMng = GameObject.Find("GameManagers")?.GetComponent<StageManager>();
         if (stageMng != null && stageMng.myPieceList != null)
@@ -128,6 +128,9 @@ public static class Commands
             sb.AppendLine("     " + string.Concat(Enumerable.Range(0, 8).Select(x => x.ToString().PadLeft(4))));
             foreach (var f in new[] { "MyFountain", "ComFountain" }.Select(n => GameObject.Find(n)?.GetComponent<Fountain>()).Where(f => f != null))
                 sb.AppendLine($"{f.name}: HP {f.data.HP} energy {f.data.energy}/{f.data.vessel}");
+            var hand = UnityEngine.Object.FindObjectsOfType<HandCard>();
+            sb.AppendLine("my hand: " + string.Join(", ", hand.Where(h => h.data.isMyCard).Select(h => $"{h.name} {h.data.characterData.name} (cost {h.data.characterData.cost})")));
+            sb.AppendLine($"COM hand: {hand.Count(h => !h.data.isMyCard)} cards");
             foreach (var p in stageMng.myPieceList.Concat(stageMng.enPieceList))
                 sb.AppendLine($"{p.name} {p.data.name} at {p.data.cellPos}: HP {p.data.HP} power {p.data.power}");
         }
@@ -137,6 +140,9 @@ public static class Commands
             sb.AppendLine($"{a.name} audio: {(a.isPlaying ? a.clip.name : "-")} volume {a.volume:0.##}, last one-shot {a.lastOneShot?.name ?? "-"}");
         return sb.ToString().TrimEnd();
     }
+
+    /// <summary>Faded out by a CanvasGroup (alpha 0) counts as not shown.</summary>
+    static bool Visible(Transform t) => t == null || (t.GetComponent<CanvasGroup>()?.alpha ?? 1) > 0 && Visible(t.parent);
 
     static string Cell(StageManager stageMng, Vector2Int pos)
     {

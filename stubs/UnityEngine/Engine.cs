@@ -32,7 +32,7 @@ namespace UnityEngine
             public Coroutine handle;
         }
 
-        static readonly FrameContext context = new();
+        static FrameContext context = new();
         static readonly List<GameObject> objects = new();
         static readonly List<RunningCoroutine> coroutines = new();
         static readonly List<Object> destroyQueue = new();
@@ -71,6 +71,21 @@ namespace UnityEngine
         }
 
         internal static void RequestScene(string name) => pendingScene = name;
+
+        /// <summary>Starts anew, as a new run of the player: every object, tween, coroutine, pending
+        /// continuation and scene-event handler of the last run is dropped.</summary>
+        public static void Reset()
+        {
+            foreach (var go in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            coroutines.Clear();
+            destroyQueue.Clear();
+            DG.Tweening.DOTween.running.Clear();
+            SceneManager.ClearHandlers();
+            Input.EndFrame();
+            pendingScene = null;
+            context = new FrameContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
 
         /// <summary>Runs one frame: posted continuations, a pending scene load, Start, Update, coroutines, tweens, Destroy.</summary>
         public static void Frame()

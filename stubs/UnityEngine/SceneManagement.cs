@@ -32,6 +32,12 @@ namespace UnityEngine.SceneManagement
             foreach (Transform child in go.transform) MoveGameObjectToScene(child.gameObject, scene);
         }
 
+        internal static void ClearHandlers()
+        {
+            sceneLoaded = null;
+            activeSceneChanged = null;
+        }
+
         internal static void RaiseLoaded(Scene old, Scene loaded)
         {
             activeSceneChanged?.Invoke(old, loaded);
