@@ -28,6 +28,8 @@ static class Game
         Engine.Frame();
     }
 
+    public static void Frame() => Engine.Frame();
+
     public static void Wait(float seconds) => Engine.Run(seconds);
 
     public static void WaitFor(System.Func<bool> condition, float seconds = 10) => Assert.True(Engine.RunUntil(condition, seconds));
