@@ -21,11 +21,11 @@ static class Game
         Engine.Frame();
     }
 
-    /// <summary>A command as typed in the example, then one frame; it must report nothing.</summary>
+    /// <summary>A command as typed in the example, then a tenth of a second of frames (a player's pace); it must report nothing.</summary>
     public static void Do(string command)
     {
         Assert.Equal("", Commands.Execute(command));
-        Engine.Frame();
+        Engine.Run(0.1f);
     }
 
     public static void Frame() => Engine.Frame();

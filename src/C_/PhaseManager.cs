@@ -17,6 +17,8 @@ public class PhaseManager : MonoBehaviour
 
     private void Awake()
     {
+        gamePhase = GamePhase.preparation;
+        HandCard.myCardNumber = HandCard.enCardNumber = 0;
         // UniRx 設定
         phase = new ReactiveProperty<TurnPhase>(TurnPhase.end);
         phase.AddTo(this);  // オブジェクト消滅時、自動でリアクティブプロパティの監視を終了(購読を解除)する
