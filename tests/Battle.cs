@@ -39,6 +39,12 @@ static class Battle
     public static void PassTurn()
     {
         Game.Do("button Button_Phase");
+        EndTurn();
+    }
+
+    /// <summary>From my attack phase: ends it and waits until COM's turn is over.</summary>
+    public static void EndTurn()
+    {
         Game.Do("button Button_Phase");
         WaitForPhase("相手のターン\n召喚フェーズ");
         WaitForPhase("自分のターン\n召喚フェーズ", 90);

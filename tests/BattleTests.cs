@@ -84,4 +84,78 @@ public class BattleTests
         Assert.Equal("召喚不能：\nコストが足りません", Game.Text("Text_Message"));
         Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(5, 2)));
     }
+
+    [Fact]
+    public void MoveGoesOnlyWithinTheMoveArea()
+    {
+        Battle.Start(0, 1, 1, 4, 4, 4, 4, 4, 4);
+        Battle.Summon(4, 2, 2);
+        Battle.PassTurn();
+        var piece = Game.Find<PieceWrapper>("MyPiece000");
+
+        foreach (var outOfRange in new[] { "Cell_5_2", "Cell_2_4" })
+        {
+            Game.Do("click MyPiece000");
+            Game.Do("button Button_Excute");
+            Game.Do("click " + outOfRange);
+            Assert.Equal("移動不能：\n移動範囲外です", Game.Text("Text_Message"));
+        }
+        Game.Do("click MyPiece000");
+        Assert.Equal("移動", Game.Text("Text_Excute"));
+        Game.Do("button Button_Excute");
+        Game.Do("click Cell_2_3");
+        Assert.Equal("移動成功", Game.Text("Text_Message"));
+        Assert.Equal(new Vector2Int(2, 3), piece.data.cellPos);
+        Assert.Same(piece.gameObject, Battle.StageMng.GetObjectInCell(new Vector2Int(2, 3)));
+        Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(2, 2)));
+        Game.Wait(0.5f);
+        Assert.Equal(new Vector3(2, 0.25f, 3), piece.transform.position);
+    }
+
+    [Fact]
+    public void AttackOnTheFountainEndsTheGameAndTheTitleButtonLeaves()
+    {
+        Battle.Start(0, 0, 1, Enumerable.Repeat(23, 12).ToArray());
+        var fountain = Battle.Fountain(false);
+        Battle.Summon(23, fountain.data.cellPos.x, 3);
+        Battle.PassTurn();
+
+        fountain.data.HP = 40;
+        Game.Do("button Button_Phase");
+        Game.Do("click MyPiece000");
+        Assert.Equal("攻撃", Game.Text("Text_Excute"));
+        Game.Do("button Button_Excute");
+        Game.Do("click ComFountain");
+        Assert.Equal("攻撃成功", Game.Text("Text_Message"));
+        Game.WaitFor(() => GameObject.Find("Button_Title") != null);
+        Assert.Equal(0, fountain.data.HP);
+        Assert.Equal("YOU WIN!!", Game.Text("Text_CutIn"));
+        Assert.Equal("相手の泉 の HPが0になりました", Game.Text("Text_EffectInfo"));
+
+        Game.Do("button Button_Title");
+        Assert.Equal("Title", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void EmptyDeckEndsTheGameAndANewBattleStartsAfresh()
+    {
+        Battle.Start(1, 0, 1, 0, 0, 0);
+        Game.Do("button Button_Phase");
+        Game.Do("button Button_Phase");
+        Game.WaitFor(() => GameObject.Find("Button_Title") != null);
+        Assert.Equal("YOU WIN!!", Game.Text("Text_CutIn"));
+        Assert.False(GameObject.Find("ComDoor"));
+
+        Game.Do("button Button_Title");
+        System.IO.File.WriteAllText(Game.DataFile("DeckData_Custom.json"), "{\"cards\":[{\"cardID\":0,\"card_number\":3},{\"cardID\":2,\"card_number\":3}]}");
+        Game.Do("button Button_Start");
+        Game.Do("button Button_Sortie");
+        Game.WaitFor(() => GameObject.Find("GameManagers") != null);
+        Game.Do("click Cell_3_1");
+        Assert.Equal("扉を配置してください", Game.Text("Text_Message"));
+        Game.Do("click Cell_6_1");
+        Battle.WaitForPhase("自分のターン\n召喚フェーズ");
+        Assert.Equal(4, Battle.Hand(true).Length);
+        Assert.Equal(3, Battle.Hand(false).Length);
+    }
 }
