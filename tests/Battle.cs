@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using GameData;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 
 /// <summary>Reaches the Battle scene as a player does: Title, Preparetion, decks, sortie.</summary>
 static class Battle
@@ -65,4 +67,18 @@ static class Battle
         Game.Do("button Button_Excute");
         Game.Do($"click Cell_{x}_{y}");
     }
+
+    /// <summary>A piece made as Door.SummonPiece makes it, with the given areas.</summary>
+    public static PieceWrapper Place(bool mine, int x, int y, AreaData move = default, AreaData attack = default, int hp = 50)
+    {
+        var prefab = Addressables.LoadAssetAsync<GameObject>("pref_piece00").Result.GetComponent<PieceWrapper>();
+        var chara = new CharacterData { name = "テスト", hp = hp, power = 10, moveArea = move, attackArea = attack };
+        var piece = Object.Instantiate(prefab);
+        piece.Initialize(new HandCardData(mine, 0, 0, chara), new Vector2Int(x, y));
+        StageMng.SetObjectInCell(new Vector2Int(x, y), piece.gameObject);
+        StageMng.OnSummonSuccess(piece.data);
+        Game.Frame();
+        return piece;
+    }
+
 }

@@ -2,24 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using GameData;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 
 public class BattleRuleTests
 {
-    /// <summary>A piece made as Door.SummonPiece makes it, with the given areas.</summary>
-    static PieceWrapper Place(bool mine, int x, int y, AreaData move = default, AreaData attack = default, int hp = 50)
-    {
-        var prefab = Addressables.LoadAssetAsync<GameObject>("pref_piece00").Result.GetComponent<PieceWrapper>();
-        var chara = new CharacterData { name = "テスト", hp = hp, power = 10, moveArea = move, attackArea = attack };
-        var piece = Object.Instantiate(prefab);
-        piece.Initialize(new HandCardData(mine, 0, 0, chara), new Vector2Int(x, y));
-        Battle.StageMng.SetObjectInCell(new Vector2Int(x, y), piece.gameObject);
-        Battle.StageMng.OnSummonSuccess(piece.data);
-        Game.Frame();
-        return piece;
-    }
-
     static string Cells(bool[][] table) =>
         string.Join(" ", Enumerable.Range(0, 64).Where(i => table[i / 8][i % 8]).Select(i => $"{i / 8}{i % 8}"));
 
@@ -27,10 +13,10 @@ public class BattleRuleTests
     public void MoveAreaGoesEachWayAndStopsAtTheBorder()
     {
         Battle.Start();
-        var mine = Place(true, 1, 2, new AreaData { forward = 3, backward = 1, side = 1, diagoFront = 1, diagoBack = 1 });
+        var mine = Battle.Place(true, 1, 2, new AreaData { forward = 3, backward = 1, side = 1, diagoFront = 1, diagoBack = 1 });
         Assert.Equal("01 02 03 11 13 21 22 23", Cells(mine.GetMoveTable()));
-        var enemy = Place(false, 5, 5, new AreaData { forward = 3 });
-        Assert.Equal("54 56", Cells(Place(false, 5, 5, new AreaData { forward = 1, backward = 1 }).GetMoveTable()));
+        var enemy = Battle.Place(false, 5, 5, new AreaData { forward = 3 });
+        Assert.Equal("44 46", Cells(Battle.Place(false, 4, 5, new AreaData { forward = 1, backward = 1 }).GetMoveTable()));
         Assert.Equal("54", Cells(enemy.GetMoveTable()));
     }
 
@@ -38,9 +24,9 @@ public class BattleRuleTests
     public void PiecesBlockMovesAndAnAttackStopsOnTheFirstPiece()
     {
         Battle.Start();
-        var piece = Place(true, 1, 0, new AreaData { forward = 3 }, new AreaData { forward = 3 });
-        Place(true, 1, 2);
-        Place(false, 1, 3);
+        var piece = Battle.Place(true, 1, 0, new AreaData { forward = 3 }, new AreaData { forward = 3 });
+        Battle.Place(true, 1, 2);
+        Battle.Place(false, 1, 3);
         Assert.Equal("11", Cells(piece.GetMoveTable()));
         Assert.Equal("11 12", Cells(piece.GetAttackTable()));
         Assert.Equal((false, true), piece.CheckAndRefleshTable(new Vector2Int(1, 2)));
@@ -51,11 +37,11 @@ public class BattleRuleTests
     public void UniqueAreasCountStepsAndStraightLinesFollowIsStraight()
     {
         Battle.Start();
-        var ring = Place(true, 1, 2, new AreaData { isUnique = true, amount = 2, isStraight = false },
+        var ring = Battle.Place(true, 1, 2, new AreaData { isUnique = true, amount = 2, isStraight = false },
                                      new AreaData { isUnique = true, amount = 1, isFilled = true, isStraight = true });
         Assert.Equal("01 03 21 23", Cells(ring.GetMoveTable()));
         Assert.Equal("02 11 12 13 22", Cells(ring.GetAttackTable()));
-        Place(true, 0, 1);
+        Battle.Place(true, 0, 1);
         Assert.Equal("03 21 23", Cells(ring.AssumeMoveTable(new Vector2Int(1, 2))));
     }
 
@@ -69,7 +55,7 @@ public class BattleRuleTests
         Assert.Equal(new List<Vector2Int> { new(4, 2), new(5, 3) }, cells.rightCells);
         Assert.Equal(0, cells.frontHardness);
 
-        Place(true, 2, 2, hp: 70);
+        Battle.Place(true, 2, 2, hp: 70);
         Assert.Equal(70, Battle.StageMng.GetProtectingCells(new Vector2Int(3, 1), true).leftHardness);
         var com = Battle.StageMng.GetProtectingCells(new Vector2Int(7, 6), false);
         Assert.Equal(new List<Vector2Int> { new(7, 5), new(7, 4) }, com.frontCells);

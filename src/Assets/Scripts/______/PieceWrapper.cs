@@ -487,6 +487,7 @@ public class PieceWrapper : PieceBase, IPointerClickHandler, IPointerEnterHandle
     public void OnExchangePos(Vector2Int cellPos)
     {
         data.cellPos = cellPos;
+        pieceIndex = cellPos;
         this.transform.position = GetTransformPositionByIndex(cellPos);
     }
 
