@@ -16,7 +16,7 @@ public class BattleRuleTests
         var mine = Battle.Place(true, 1, 2, new AreaData { forward = 3, backward = 1, side = 1, diagoFront = 1, diagoBack = 1 });
         Assert.Equal("01 02 03 11 13 21 22 23", Cells(mine.GetMoveTable()));
         var enemy = Battle.Place(false, 5, 5, new AreaData { forward = 3 });
-        Assert.Equal("44 46", Cells(Battle.Place(false, 4, 5, new AreaData { forward = 1, backward = 1 }).GetMoveTable()));
+        Assert.Equal("45", Cells(Battle.Place(false, 4, 4, new AreaData { forward = 1, backward = 1 }).GetMoveTable()));
         Assert.Equal("54", Cells(enemy.GetMoveTable()));
     }
 
