@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +15,7 @@ public class MenuTests
 
         Game.Do("button Button_DeckRegister");
         Game.Frame();
-        Assert.Equal("SE0", Source(0).lastOneShot.name);
+        Assert.Equal("SE0", Source(0).oneShots.Last().name);
         Assert.Equal("DeckRegister2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal("BGM2", Source(1).clip.name);
         Assert.True(Source(1).isPlaying);

@@ -130,17 +130,13 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
-        public float lastOneShotVolume { get; private set; }
+        /// <summary>Every clip PlayOneShot was given, in order.</summary>
+        public List<AudioClip> oneShots { get; } = new();
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = clip != null;
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            lastOneShot = clip;
-            lastOneShotVolume = volumeScale;
-        }
+        public void PlayOneShot(AudioClip clip, float volumeScale) => oneShots.Add(clip);
     }
 
     public struct Ray
