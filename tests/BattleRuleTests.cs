@@ -66,22 +66,25 @@ public class BattleRuleTests
     [Fact]
     public void DamageBreaksAPieceAtZeroAndADoorLosesACardAHit()
     {
-        Battle.Start(0, 1, 1, 4, 4, 4, 4, 4, 4);
-        Battle.Summon(4, 2, 2);
+        Battle.Start(0, 1, 1, 1, 1, 1, 1, 1, 1);
+        Battle.Summon(1, 2, 2);
         Game.WaitFor(() => Battle.StageMng.myPieceList.Count == 1);
         var piece = Battle.StageMng.myPieceList[0];
 
         BattleObserver.Invoke_OnDamage(new Vector2Int(2, 2), 20);
-        Assert.Equal(30, piece.data.HP);
-        BattleObserver.Invoke_OnDamage(new Vector2Int(2, 2), 30);
+        Assert.Equal(10, piece.data.HP);
+        BattleObserver.Invoke_OnDamage(new Vector2Int(2, 2), 10);
         Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(2, 2)));
         Assert.Empty(Battle.StageMng.myPieceList);
         Assert.False(piece.gameObject.activeSelf);
-        Game.WaitFor(() => Game.Text("Text_Dialog") == "自分 の 歩兵4 が破壊された！");
+        Game.WaitFor(() => Game.Text("Text_Dialog") == "自分 の 賢者の扉 が破壊された！");
 
         var door = Battle.Door(false);
         int remain = door.GetDoorData().Item3;
         BattleObserver.Invoke_OnDamage(door.cellPos, 40);
         Assert.Equal(remain - 1, door.GetDoorData().Item3);
+        Game.Do("key B");
+        Assert.Contains("自分 の 賢者の扉 に 20ダメージ", Game.Text("Text_BattleLog"));
+        Assert.Contains("相手 の 扉 に 1ダメージ", Game.Text("Text_BattleLog"));
     }
 }

@@ -405,7 +405,7 @@ public class BattleUI : MonoBehaviour
 
     void OnDamage(string targetStr, int amount)
     {
-        int damage = targetStr.Contains("扉") ? 1 : amount;
+        int damage = targetStr.EndsWith(" の 扉") ? 1 : amount;
         tmpSentence += targetStr + $" に {damage}ダメージ";
         UpdateUI_Dialog(tmpSentence);
         BattleDialogManager.battleDialogManager.AddDialog(tmpSentence);
