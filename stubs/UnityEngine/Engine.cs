@@ -119,7 +119,6 @@ namespace UnityEngine
             foreach (var o in destroyQueue.ToList()) DestroyNow(o);
             destroyQueue.Clear();
             Input.EndFrame();
-            Time.frameCount++;
         }
 
         /// <summary>Runs frames for the given seconds of real time (about 60 a second).</summary>
@@ -317,8 +316,6 @@ namespace UnityEngine
             Step(run);
             return run.handle;
         }
-
-        internal static void StopCoroutines(MonoBehaviour owner) => coroutines.RemoveAll(r => r.owner == owner);
 
         static void StepCoroutines()
         {

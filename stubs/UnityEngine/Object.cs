@@ -140,7 +140,6 @@ namespace UnityEngine
         internal bool started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         // Unity calls its messages (Awake, Start, Update, ...) by name, private ones and those of base classes too.
         internal object SendMessageByName(string message)

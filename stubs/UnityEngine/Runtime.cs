@@ -15,7 +15,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.Error.WriteLine("[Error] " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("[Exception] " + exception);
     }
@@ -24,7 +23,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public enum KeyCode { None, A = 97, B = 98 }
@@ -148,8 +146,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collider : Component
@@ -195,7 +191,7 @@ namespace UnityEngine
                 }
                 if (miss || tMin > tMax || tMin >= best) continue;
                 best = tMin;
-                hitInfo = new RaycastHit { collider = box, distance = tMin, point = ray.origin + ray.direction * tMin };
+                hitInfo = new RaycastHit { collider = box };
             }
             return hitInfo.collider != null;
         }
