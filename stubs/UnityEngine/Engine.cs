@@ -103,7 +103,7 @@ namespace UnityEngine
                 pendingScene = null;
                 LoadScene(name);
             }
-            foreach (var b in Behaviours().Where(b => b.awoken && !b.started && b.isActiveAndEnabled).ToList())
+            foreach (var b in Behaviours().Where(b => b.awoken && !b.started).ToList())
             {
                 if (!b.isActiveAndEnabled || b.pendingDestroy || b.destroyed) continue;
                 b.started = true;
@@ -179,8 +179,7 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours() =>
-            objects.Where(g => !g.destroyed).SelectMany(g => g.components.OfType<MonoBehaviour>());
+        static IEnumerable<MonoBehaviour> Behaviours() => Live.SelectMany(g => g.components.OfType<MonoBehaviour>());
 
         static object Call(MonoBehaviour b, string message)
         {
