@@ -85,6 +85,7 @@ public class BattleRuleTests
         Assert.Equal(remain - 1, door.GetDoorData().Item3);
         Game.Do("key B");
         Assert.Contains("自分 の 賢者の扉 に 20ダメージ", Game.Text("Text_BattleLog"));
+        Assert.Contains("</size>\n自分 の 賢者の扉 に 10ダメージ\n", Game.Text("Text_BattleLog"));
         Assert.Contains("相手 の 扉 に 1ダメージ", Game.Text("Text_BattleLog"));
     }
 }

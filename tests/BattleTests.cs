@@ -40,6 +40,7 @@ public class BattleTests
         Game.Do("click Cell_3_1");
         Game.Do("click Cell_6_1");
         Battle.WaitForPhase("自分のターン\n召喚フェーズ");
+        Assert.Equal("手札、駒をクリックして\n選択", Game.Text("Text_Message"));
         Assert.Equal((4, 4), (Battle.Fountain(true).data.vessel, Battle.Fountain(true).data.energy));
         Game.Do("button Button_Phase");
         Assert.Equal("自分のターン\n攻撃フェーズ", Game.Text("Text_Turn"));

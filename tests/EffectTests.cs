@@ -1,4 +1,5 @@
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,28 @@ public class EffectTests
         Summoned(18, 2, 2);
         BattleObserver.Invoke_OnDamage(new Vector2Int(2, 2), 20);
         Game.WaitFor(() => Battle.Fountain(false).data.HP == 170);
+    }
+
+    [Fact]
+    public void APieceAnEffectBringsToZeroBreaksOnceAttackerOrNot()
+    {
+        Battle.Start(0, 1, 1, 11, 11, 11, 11, 11, 11);
+        Summoned(11, 2, 2);
+        var summoned = Battle.Place(false, 2, 5, hp: 20);
+        BattleObserver.Invoke_OnSummonSuccess(summoned.data);
+        Game.WaitFor(() => Game.Text("Text_Dialog") == "相手 の テスト が破壊された！");
+        Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(2, 5)));
+        Assert.DoesNotContain(summoned, Battle.StageMng.enPieceList);
+
+        Battle.Start(0, 1, 1, 21, 21, 21, 21, 21, 21);
+        Summoned(21, 2, 2);
+        int breaks = 0;
+        using var counting = BattleObserver.OnBroken.Subscribe(_ => breaks++);
+        var attacker = Battle.Place(false, 2, 4, hp: 10);
+        var attack = attacker.OnAttack(new Vector2Int(2, 2));
+        Game.WaitFor(() => attack.IsCompleted);
+        Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(2, 4)));
+        Assert.Equal(1, breaks);
     }
 
     [Fact]

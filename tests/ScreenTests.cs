@@ -63,6 +63,10 @@ public class ScreenTests
         Game.Do("button Button_MyDetail");
         Assert.Equal("", Game.Text("Text_MyDetail"));
         Assert.Equal("cardT0", Game.Find<Image>("Image_MyDetail").sprite.name);
+
+        Game.Do("click " + Battle.Place(false, 2, 6).name);
+        Game.Do("button Button_EnDetail");
+        Assert.Equal("card00", Game.Find<Image>("Image_EnDetail").sprite.name);
     }
 
     [Fact]

@@ -68,6 +68,7 @@ public class BattleManager : MonoBehaviour
     /// <param name="phase"></param>
     public void OnPhaseChanged(TurnPhase phase)
     {
+        ResetStates();
         switch (phase)
         {
             case TurnPhase.start:
@@ -83,7 +84,6 @@ public class BattleManager : MonoBehaviour
                 OnEndPhase();
                 break;
         }
-        ResetStates();
     }
     private void OnStartPhase()
     {

@@ -409,6 +409,7 @@ public class BattleUI : MonoBehaviour
         tmpSentence += targetStr + $" に {damage}ダメージ";
         UpdateUI_Dialog(tmpSentence);
         BattleDialogManager.battleDialogManager.AddDialog(tmpSentence);
+        tmpSentence = "";
     }
 
     void OnBroken(PieceData piece)
@@ -524,7 +525,7 @@ public class BattleUI : MonoBehaviour
         TextMeshProUGUI text = isMine ? tmproMyDetail : tmproEnDetail;
         Image image = isMine ? myImage : enImage;
         int id = isMine ? tmpMyCharaID : tmpEnCharaID;
-        if (id > 0)
+        if (id >= 0)
         {
             string str0 = EffectDictionary.GetEffectSentence(id, 0);
             string str1 = EffectDictionary.GetEffectSentence(id, 1);

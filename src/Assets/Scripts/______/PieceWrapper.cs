@@ -271,11 +271,12 @@ public class PieceWrapper : PieceBase, IPointerClickHandler, IPointerEnterHandle
             data.HP = 0;
             data.isMovable = false;
             data.isAttackable = false;
+            CheckBroken();
         }
     }
     void CheckBroken()
     {
-        if (data.HP <= 0)
+        if (data.HP <= 0 && !data.isBroken)
         {
             OnBroken(data);
         }
