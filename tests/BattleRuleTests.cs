@@ -43,6 +43,9 @@ public class BattleRuleTests
         Assert.Equal("02 11 12 13 22", Cells(ring.GetAttackTable()));
         Battle.Place(true, 0, 1);
         Assert.Equal("03 21 23", Cells(ring.AssumeMoveTable(new Vector2Int(1, 2))));
+        var step = Battle.Place(true, 5, 2, new AreaData { isUnique = true, amount = 1, isFilled = true, isStraight = true });
+        Battle.Place(true, 5, 3);
+        Assert.Equal("42 51 62", Cells(step.GetMoveTable()));
     }
 
     [Fact]

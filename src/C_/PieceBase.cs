@@ -394,22 +394,22 @@ public class PieceBase : MonoBehaviour
         if (nowIndex.x + amount <= limit.right)
         {
             //直線への配置
-            table[nowIndex.x + amount][nowIndex.y] = isStraight;
+            table[nowIndex.x + amount][nowIndex.y] = isStraight && (limit != moveLimit || StageMng.GetObjectInCell(new Vector2Int(nowIndex.x + amount, nowIndex.y)) == null);
         }
         if (nowIndex.x - amount >= limit.left)
         {
             //直線への配置
-            table[nowIndex.x - amount][nowIndex.y] = isStraight;
+            table[nowIndex.x - amount][nowIndex.y] = isStraight && (limit != moveLimit || StageMng.GetObjectInCell(new Vector2Int(nowIndex.x - amount, nowIndex.y)) == null);
         }
         if (nowIndex.y + amount <= limit.oku)
         {
             //直線への配置
-            table[nowIndex.x][nowIndex.y + amount] = isStraight;
+            table[nowIndex.x][nowIndex.y + amount] = isStraight && (limit != moveLimit || StageMng.GetObjectInCell(new Vector2Int(nowIndex.x, nowIndex.y + amount)) == null);
         }
         if (nowIndex.y - amount >= limit.temae)
         {
             //直線への配置
-            table[nowIndex.x][nowIndex.y - amount] = isStraight;
+            table[nowIndex.x][nowIndex.y - amount] = isStraight && (limit != moveLimit || StageMng.GetObjectInCell(new Vector2Int(nowIndex.x, nowIndex.y - amount)) == null);
         }
 
 
