@@ -137,6 +137,8 @@ public class EffectTests
         Assert.Contains("複数の【相手駒の破壊時】効果トリガーが起動しました。", Game.Text("Text_SelectInfo"));
         Assert.True(GameObject.Find("Cell_2_2").transform.GetChild(0).gameObject.activeSelf);
         Assert.True(GameObject.Find("Cell_4_2").transform.GetChild(0).gameObject.activeSelf);
+        BreakEnemyPiece(3, 5);
+        Game.Wait(0.5f);
 
         Game.Do("click " + second.name);
         Assert.Equal("選択", Game.Text("Text_Excute"));
@@ -145,6 +147,11 @@ public class EffectTests
         Game.Wait(1);
         Assert.NotNull(Battle.StageMng.GetObjectInCell(new Vector2Int(6, 2)));
         Assert.Null(Battle.StageMng.GetObjectInCell(new Vector2Int(6, 0)));
+
+        Game.WaitFor(() => GameObject.Find("Text_SelectInfo").GetComponent<TMPro.TMP_Text>().text != "");
+        Game.Do("click " + first.name);
+        Game.Do("button Button_Excute");
+        WaitForBanner($"自分 の {first.data.name} の効果発動！\n１.【相手駒の破壊時】\n自分の扉の前後どちらかのマスに、将兵トークンを召喚する。");
     }
 
     [Fact]
@@ -157,6 +164,11 @@ public class EffectTests
         var mirrored = Battle.StageMng.GetObjectInCell(new Vector2Int(6, 2)).GetComponent<PieceWrapper>();
         Assert.Equal(("ライトプリズム", true), (mirrored.data.name, mirrored.data.isMyPiece));
         Assert.Equal(80, between.data.HP);
+
+        var reversi = new EffectContent(0, ("リバーシ", "自分扉", 0)) { targetCellPos = new Vector2Int(6, 1) };
+        reversi.SetSourcePiece(Battle.Place(true, 1, 3).data);
+        BattleObserver.Invoke_OnEffectActivate(new[] { reversi });
+        Game.WaitFor(() => Battle.StageMng.GetObjectInCell(new Vector2Int(6, 3)) != null);
     }
 
     [Fact]

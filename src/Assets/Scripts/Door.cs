@@ -530,7 +530,7 @@ public class Door : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler
 
 
         // プレハブをロード
-        var handle = Addressables.LoadAssetAsync<GameObject>("pref_piece" + sourcePiece.charaID.ToString());
+        var handle = Addressables.LoadAssetAsync<GameObject>("pref_piece" + sourcePiece.charaID.ToString("00"));
         await handle.Task;
 
         HandCardData data = new HandCardData(isMyDoor, 0, sourcePiece.charaID, sourcePiece.characterData);

@@ -201,6 +201,7 @@ public class EffectManager : MonoBehaviour
 
     private async Task<EffectContent> OnSelectEffect(List<EffectContent> TriggeredEffects, string timing, PieceData piece)
     {
+        TriggeredEffects = new List<EffectContent>(TriggeredEffects);
         if (isEffectSelecting)
         {
             Debug.Log("効果選択中に別の効果選択が割り込みました。待機します。");
@@ -228,6 +229,7 @@ public class EffectManager : MonoBehaviour
             }
 
             isEffectSelecting = true;
+            SelectedEffect = null;
 
             selectStr = (piece.isMyPiece ? "自分" : "相手") + " の " + piece.name + " の " + timing.Substring(4, 2) + " により、" + "\n複数の【" + timing + "】効果トリガーが起動しました。"
                 + "\n" + "効果を発動する駒を選択してください。";
@@ -254,7 +256,7 @@ public class EffectManager : MonoBehaviour
     private void ResetEffectHolders(List<EffectContent> TriggeredEffects)
     {
         TriggeredEffects.Clear();
-        SelectedEffect = null;
+        if (!isEffectSelecting) SelectedEffect = null;
     }
 
     //-----# 駒選択完了までの待機 #-----
