@@ -31,6 +31,9 @@ public class BattleRuleTests
         Assert.Equal("11 12", Cells(piece.GetAttackTable()));
         Assert.Equal((false, true), piece.CheckAndRefleshTable(new Vector2Int(1, 2)));
         Assert.Equal((false, false), piece.CheckAndRefleshTable(new Vector2Int(1, 3)));
+        var corner = Battle.Place(true, 0, 0, new AreaData { forward = 2 });
+        Battle.Place(true, 0, 1);
+        Assert.Equal("", Cells(corner.GetMoveTable()));
     }
 
     [Fact]

@@ -436,14 +436,16 @@ public class PieceBase : MonoBehaviour
     public bool[][] GetMoveTable()
     {
         ///表記を更新するために呼ぶ
-        CheckAndRefleshTable(new Vector2Int(0, 0));
+        reset_Table(ref moveTable);
+        check_Table(pieceIndex, ref moveTable, characterData.moveArea, moveLimit);
 
         return moveTable;
     }
     public bool[][] GetAttackTable()
     {
         ///表記を更新するために呼ぶ
-        CheckAndRefleshTable(new Vector2Int(0, 0));
+        reset_Table(ref attackTable);
+        check_Table(pieceIndex, ref attackTable, characterData.attackArea, atkLimit);
 
         return attackTable;
     }
@@ -476,6 +478,7 @@ public class PieceBase : MonoBehaviour
         if (debugMode == DebugMode.off) return;
 
         bool[][] currentTable = debugMode == DebugMode.viewAttackTable ? attackTable : moveTable;
+        if (currentTable[0] == null) return;
         Color color = debugMode == DebugMode.viewAttackTable ? new Color(1.0f, 0.0f, 0.0f, 0.5f) : new Color(0.0f, 1.0f, 0.0f, 0.5f);
 
         for (int i = 0; i < 8; i++)
