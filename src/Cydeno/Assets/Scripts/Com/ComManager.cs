@@ -174,9 +174,10 @@ public class ComManager : MonoBehaviour
                     return true;
                 }
                 //再帰関数
-                isDiscovered = SearchOffensive(atkPiece.AssumeMoveTable(assPos), atkPiece, depth - 1);
+                bool isFound = SearchOffensive(atkPiece.AssumeMoveTable(assPos), atkPiece, depth - 1);
                 //trueが返ってきたらこれまでの手順を保存しておく
-                if (isDiscovered) atkPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                if (isFound) atkPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                isDiscovered |= isFound;
             }
         }
 
@@ -223,9 +224,10 @@ public class ComManager : MonoBehaviour
                     }
                 }
                 //再帰関数
-                isDiscovered = SearchOffensive(atkPiece, assPos, targetPieces, depth - 1);
+                bool isFound = SearchOffensive(atkPiece, assPos, targetPieces, depth - 1);
                 //trueが返ってきたらこれまでの手順を保存しておく
-                if (isDiscovered) atkPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                if (isFound) atkPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                isDiscovered |= isFound;
             }
         }
 
@@ -315,9 +317,10 @@ public class ComManager : MonoBehaviour
                 }
 
                 //再帰関数
-                isDiscovered = SearchDefensive(defPiece, assPos, protectingCells, depth - 1);
+                bool isFound = SearchDefensive(defPiece, assPos, protectingCells, depth - 1);
                 //trueが返ってきたらこれまでの手順を保存しておく
-                if (isDiscovered) defPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                if (isFound) defPiece.destinations.Add((assPos, new Vector2Int(-1, -1)));
+                isDiscovered |= isFound;
             }
         }
 
@@ -482,12 +485,12 @@ public class ComManager : MonoBehaviour
 
     private bool JudgeBehindFounOrDoor(Vector2Int target)
     {
-        if (target.x == comFoun.data.cellPos.x || target.y > comFoun.data.cellPos.y)
+        if (target.x == comFoun.data.cellPos.x && target.y > comFoun.data.cellPos.y)
         {
             return true;
         }
 
-        if (target.x == comDoor.cellPos.x || target.y > comDoor.cellPos.y)
+        if (target.x == comDoor.cellPos.x && target.y > comDoor.cellPos.y)
         {
             return true;
         }
@@ -687,7 +690,7 @@ public class ComManager : MonoBehaviour
     private IEnumerator EndAtkCoroutine()
     {
         yield return new WaitForSeconds(0.5f);
-        eventOnSummonPhaseEnd.Invoke();
+        eventOnAttackPhaseEnd.Invoke();
     }
 
     private void pieceActionWithName(PieceWrapper piece, string message)
