@@ -137,7 +137,7 @@ public static class Commands
         foreach (var piece in UnityEngine.Object.FindObjectsOfType<Piece>())
             sb.AppendLine($"{piece.name} at {piece.GetIndexByTransform(piece.gameObject)}");
         foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
-            sb.AppendLine($"{a.name} audio: {(a.isPlaying ? a.clip.name : "-")} volume {a.volume:0.##}, last one-shot {a.oneShots.LastOrDefault()?.name ?? "-"}");
+            sb.AppendLine($"{a.name} audio: {(a.isPlaying ? a.clip.name : "-")} volume {a.volume:0.##}, last one-shot {a.oneShots.LastOrDefault()?.name ?? "-"} at {a.oneShotVolume:0.##}");
         return sb.ToString().TrimEnd();
     }
 

@@ -16,6 +16,7 @@ public class MenuTests
         Game.Do("button Button_DeckRegister");
         Game.Frame();
         Assert.Equal("SE0", Source(0).oneShots.Last().name);
+        Assert.Equal(0.5f, Source(0).oneShotVolume, 3);
         Assert.Equal("DeckRegister2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal("BGM2", Source(1).clip.name);
         Assert.True(Source(1).isPlaying);
@@ -25,6 +26,7 @@ public class MenuTests
     public void VolumeSliderSetsVolumeAndShowsIt()
     {
         Game.Start();
+        Assert.Equal(("50", "50"), (Game.Text("Text_SEVolume"), Game.Text("Text_BGMVolume")));
         Game.Do("slide Slider_SE 80");
         Game.Do("slide Slider_BGM 20");
         Assert.Equal(0.8f, Source(0).volume, 3);
@@ -91,6 +93,7 @@ public class MenuTests
         Game.Frame();
         var before = Game.Find<CardDeckManager>("CardDeckManager").getDecks();
         Assert.Equal("2,0,3,3,3,4,3,8,2,10,2,13,2,14,2,24,2,27,1", string.Join(",", Game.Find<CardDeckManager>("CardDeckManager").getDeck(2)));
+        Assert.Null(Game.Find<CardDeckManager>("CardDeckManager").getDeck(99));
 
         Game.Do("key A");
         Game.Do("button Button_Title");

@@ -95,7 +95,8 @@ public class CardDeckManager : MonoBehaviour
     /// <returns></returns>
     public string[] getDeck( int id )
     {
-        return deckDatas[getRowIndex( id )];
+        int     index   =   getRowIndex( id );
+        return  index   ==  -1  ?   null    :   deckDatas[index];
     }
 
     /// <summary>

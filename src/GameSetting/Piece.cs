@@ -291,6 +291,7 @@ public class Piece : MonoBehaviour
 
         //  デバック用
         bool[][]    _displayTable   =   debugMode == DebugMode.viewAttackTable ? attackTable: moveTable;
+        if ( _displayTable[0] == null ) return;
         Color       _color          =   debugMode == DebugMode.viewAttackTable ? new Color(1.0f, 0.0f, 0.0f, 0.5f) : new Color(0.0f, 1.0f, 0.0f, 0.5f);
 
         for (int i = 0; i < 8; i++)

@@ -177,7 +177,7 @@ public class PieceInfoReader : MonoBehaviour
 
     public  GameData.CharacterData   getCharacterData( int id ) 
     {
-        readCSV();
+        if ( csvDatas.Count == 0 )  readCSV();
         var characterData   =   new GameData.CharacterData();
 
         int     columnIndex =   getColumnIndex( id );

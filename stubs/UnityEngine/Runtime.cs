@@ -130,11 +130,13 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         /// <summary>Every clip PlayOneShot was given, in order.</summary>
         public List<AudioClip> oneShots { get; } = new();
+        /// <summary>The volume the last one-shot played at: the source's volume times its scale.</summary>
+        public float oneShotVolume { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = clip != null;
-        public void PlayOneShot(AudioClip clip, float volumeScale) => oneShots.Add(clip);
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); oneShotVolume = volume * volumeScale; }
     }
 
     public struct Ray

@@ -16,10 +16,11 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         float current;
         public SliderEvent onValueChanged { get; } = new SliderEvent();
+        public float maxValue { get; set; } = 1f;
         public float value
         {
             get => current;
-            set { if (current == value) return; current = value; onValueChanged.Invoke(value); }
+            set { value = System.Math.Clamp(value, 0f, maxValue); if (current == value) return; current = value; onValueChanged.Invoke(value); }
         }
     }
 

@@ -86,7 +86,7 @@ public class AudioManager : MonoBehaviour
     {
         int index = ConvertIdIntoIndex("SEDatas", SEDatas, id);
         if (index == -1) { return; }
-        SESource.PlayOneShot(SEDatas[index].audioClip, SESource.volume * SEDatas[index].volume);
+        SESource.PlayOneShot(SEDatas[index].audioClip, SEDatas[index].volume);
     }
 
     public void StopSE()
@@ -140,7 +140,7 @@ public class AudioManager : MonoBehaviour
 
     public void SetBGMVolume()
     {
-        BGMSource.volume = BGMVolumeSlider.value / 100;
+        BGMSource.volume = BGMVolumeSlider.value / 100 * BGMDatas.Find(data => data.audioClip == BGMSource.clip).volume;
     }
 
     public void ChangeBGMVolumeText()
