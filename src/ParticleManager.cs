@@ -34,7 +34,7 @@ public class ParticleManager : MonoBehaviour
         // 召喚時
         BattleObserver.OnSummon.Subscribe(t =>
         {
-            InstantiateParticleSummon(t.Item2, t.Item1.isMyCard);
+            InstantiateParticleSummon(t.cellPos, t.handCard.isMyCard);
         });
 
         // 攻撃時
@@ -46,7 +46,7 @@ public class ParticleManager : MonoBehaviour
         // ダメージ
         BattleObserver.OnDamage.Subscribe(t =>
         {
-            InstantiateParticle(t.Item1, Type.Damage);
+            InstantiateParticle(t.pos, Type.Damage);
         });
 
         // 破壊時
@@ -65,7 +65,7 @@ public class ParticleManager : MonoBehaviour
         BattleObserver.OnGameOver.Subscribe(t => {
 
             // 座標に変換
-            InstantiateParticle(new Vector2Int(Mathf.RoundToInt(t.Item2.transform.position.x), Mathf.RoundToInt(t.Item2.transform.position.z)), Type.Broken);
+            InstantiateParticle(new Vector2Int(Mathf.RoundToInt(t.obj.transform.position.x), Mathf.RoundToInt(t.obj.transform.position.z)), Type.Broken);
         });
     }
 

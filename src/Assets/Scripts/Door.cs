@@ -70,14 +70,14 @@ public class Door : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler
 
         // カード召喚
         BattleObserver.OnSummon
-            .Where((tuple) => isMyDoor == tuple.Item1.isMyCard).Subscribe(tuple =>
+            .Where((tuple) => isMyDoor == tuple.handCard.isMyCard).Subscribe(tuple =>
                 {
-                    OnSummon(tuple.Item1, tuple.Item2);
+                    OnSummon(tuple.handCard, tuple.cellPos);
                 });
 
         // ドアへのダメージ
         BattleObserver.OnDamage
-            .Where((t) => t.Item1 == cellPos).Subscribe(_ =>
+            .Where((t) => t.pos == cellPos).Subscribe(_ =>
             {
                 OnDammaged();
             });

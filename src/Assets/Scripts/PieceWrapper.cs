@@ -151,8 +151,8 @@ public class PieceWrapper : PieceBase, IPointerClickHandler, IPointerEnterHandle
         //フェーズの変更時
         BattleObserver.OnPhaseChanged.Where(_ => !data.isBroken).Subscribe(phase => OnPhaseChanged(phase));
         //被ダメージ
-        BattleObserver.OnDamage.Where(_ => !data.isBroken).Where(t => t.Item1 == data.cellPos)
-            .Subscribe(t => OnDammaged(t.Item2));
+        BattleObserver.OnDamage.Where(_ => !data.isBroken).Where(t => t.pos == data.cellPos)
+            .Subscribe(t => OnDammaged(t.amount));
         //効果アクティベートを待つ処理
         BattleObserver.OnEffectActivate.Where(_ => !data.isBroken)
             .Subscribe(contents => OnEffectActivate(contents));
@@ -164,8 +164,8 @@ public class PieceWrapper : PieceBase, IPointerClickHandler, IPointerEnterHandle
 
         //効果のトリガーチェック
         //ここだけ、とりあえず破壊後にチェックさせる
-        BattleObserver.OnEffectCheck.Where(tuple => !data.isBroken || tuple.Item1.Equals("この駒の破壊時") && tuple.Item2.cellPos == data.cellPos)
-            .Subscribe(tuple => OnEffectCheck(tuple.Item1, tuple.Item2));
+        BattleObserver.OnEffectCheck.Where(tuple => !data.isBroken || tuple.timing.Equals("この駒の破壊時") && tuple.actPiece.cellPos == data.cellPos)
+            .Subscribe(tuple => OnEffectCheck(tuple.timing, tuple.actPiece));
     }
 
     private void Awake()

@@ -54,7 +54,7 @@ public class BattleManager : MonoBehaviour
         BattleObserver.OnCellClicked.Subscribe(cellPos => OnCellClicked(cellPos));
         BattleObserver.OnPieceClicked.Subscribe(piece => OnPieceClicked(piece));
         BattleObserver.OnFounClicked.Subscribe(foun => OnFounClicked(foun));
-        BattleObserver.OnDoorClicked.Subscribe(t => OnDoorClicked(t.Item1, t.Item2));
+        BattleObserver.OnDoorClicked.Subscribe(t => OnDoorClicked(t.isHuman, t.pos));
         BattleObserver.OnExcuteButtonClicked.Subscribe(text => OnExcuteButtonClicked(text));
         BattleObserver.OnDetailButtonClicked.Subscribe(isMine => OnDetailButtonClicked(isMine));
         BattleObserver.OnEffectSelect.Subscribe(contents => OnEffectSelect(contents));

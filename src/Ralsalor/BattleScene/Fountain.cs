@@ -29,12 +29,12 @@ public class Fountain : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
             .Subscribe(phase => OnPhaseChanged(phase));
 
         //召喚を受け取る
-        BattleObserver.OnSummon.Where(tuple => data.isMyFoun == tuple.Item1.isMyCard)
-            .Subscribe(tuple => OnSummon(tuple.Item1));
+        BattleObserver.OnSummon.Where(tuple => data.isMyFoun == tuple.handCard.isMyCard)
+            .Subscribe(tuple => OnSummon(tuple.handCard));
 
         //ダメージを受け取る
-        BattleObserver.OnDamage.Where(t => t.Item1 == data.cellPos)
-            .Subscribe(t => OnDammaged(t.Item2));
+        BattleObserver.OnDamage.Where(t => t.pos == data.cellPos)
+            .Subscribe(t => OnDammaged(t.amount));
 
         //効果発動を受け取る
         BattleObserver.OnEffectActivate

@@ -647,7 +647,7 @@ public class ComManager : MonoBehaviour
         //ソート
         result.Sort(delegate ((PieceWrapper piece, int value) a, (PieceWrapper piece, int value) b)
         {
-            return b.Item2 - a.Item2;
+            return b.value - a.value;
         });
 
         return result;
