@@ -78,7 +78,7 @@ public class ParticleManager : MonoBehaviour
     async Task InstantiateParticleSummon(Vector2Int cellPos, bool isMine)
     {
         var piecePos = new Vector3(cellPos.x, 0, cellPos.y);
-        var obj = Instantiate(particles[0], piecePos, Quaternion.identity);
+        var obj = Instantiate(particles[(int)Type.Summon], piecePos, Quaternion.identity);
 
         var doorPos = StageMng.GetDoorCellPos(isMine);
         var door = Instantiate(particleDoor, new Vector3(doorPos.x, 0, doorPos.y), Quaternion.identity);

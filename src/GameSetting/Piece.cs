@@ -95,7 +95,6 @@ public class Piece : MonoBehaviour
             {
                 return;
             }
-            table[(int)nowIndex.x][(int)nowIndex.y + i]     =   new bool();
             table[(int)nowIndex.x][(int)nowIndex.y + i]     =   true;
         }
     }
@@ -107,7 +106,6 @@ public class Piece : MonoBehaviour
             {
                 return;
             }
-            table[(int)nowIndex.x][(int)nowIndex.y - i]     =   new bool();
             table[(int)nowIndex.x][(int)nowIndex.y - i]     =   true;
         }
     }
@@ -119,7 +117,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x - i][(int)nowIndex.y]     =   new bool();
             table[(int)nowIndex.x - i][(int)nowIndex.y]     =   true;
         }
         for (int i = 1; i < length + 1; i++)
@@ -128,7 +125,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x + i][(int)nowIndex.y]     =   new bool();
             table[(int)nowIndex.x + i][(int)nowIndex.y]     =   true;
         }
     }
@@ -145,7 +141,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x - i][(int)nowIndex.y + i]     =   new bool();
             table[(int)nowIndex.x - i][(int)nowIndex.y + i]     =   true;
         }
         for ( int i = 1; i < length + 1; i++)
@@ -154,7 +149,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x + i][(int)nowIndex.y + i]     =   new bool();
             table[(int)nowIndex.x + i][(int)nowIndex.y + i]     =   true;
         }
     }
@@ -166,7 +160,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x - i][(int)nowIndex.y - i]     =   new bool();
             table[(int)nowIndex.x - i][(int)nowIndex.y - i]     =   true;
         }
         for (int i = 1; i < length + 1; i++)
@@ -175,7 +168,6 @@ public class Piece : MonoBehaviour
             {
                 break;
             }
-            table[(int)nowIndex.x + i][(int)nowIndex.y - i]     =   new bool();
             table[(int)nowIndex.x + i][(int)nowIndex.y - i]     =   true;
         }
     }
@@ -299,7 +291,7 @@ public class Piece : MonoBehaviour
             for (int j = 0; j < 8; j++)
             {
                 Gizmos.color = _displayTable[i][j] ? _color : new Color(0.0f, 0.0f, 1.0f, 0.5f);
-                Gizmos.DrawCube( new Vector3( (float)i, 0, (float)j ), new Vector3( 1, 1, 1 ));
+                Gizmos.DrawCube( new Vector3( i, 0, j ), new Vector3( 1, 1, 1 ));
             }
         }
     }

@@ -64,8 +64,8 @@ public class BattleUI : MonoBehaviour
     private void Awake()
     {
         Transform canvasTrans = GameObject.Find("Canvas").transform;
-        Transform groupInfoTrans = canvasTrans.Find("Group_Info").transform;
-        rectLeftBG = groupInfoTrans.GetChild((0)).gameObject.GetComponent<RectTransform>();
+        Transform groupInfoTrans = canvasTrans.Find("Group_Info");
+        rectLeftBG = groupInfoTrans.GetChild(0).gameObject.GetComponent<RectTransform>();
         rectRightBG = groupInfoTrans.GetChild(1).gameObject.GetComponent<RectTransform>();
         Transform iconMyMove = groupInfoTrans.Find("Icon_MyMove");
         Transform iconEnMove = groupInfoTrans.Find("Icon_EnMove");
