@@ -92,7 +92,7 @@ public static class BattleObserver
         onCellClicked = new Subject<Vector2Int>();
         onPieceClicked = new Subject<PieceData>();
         onFounClicked = new Subject<FountainData>();
-        onDoorClicked = new Subject<(bool isHuman, Vector2Int pos, int resultGrade)>();
+        onDoorClicked = new Subject<(bool isHuman, Vector2Int pos, int result)>();
 
         onExcuteButtonClicked = new Subject<string>();
         onDetailButtonClicked = new Subject<bool>();
